@@ -29,14 +29,27 @@ namespace BrariTro.Example
 		}
 
 		// Gives ASP.NET the host and port that the browser asked, so that the addresses built from the
-		// request point back at this server.
+		// request point back at this server, and the whole page path, which Mono's SimpleWorkerRequest
+		// would cut at its first '/' into page and path info.
 		class WorkerRequest : SimpleWorkerRequest
 		{
+			readonly string page;
 			readonly Uri url;
 
 			public WorkerRequest(string page, string query, TextWriter output, Uri url) : base(page, query, output)
 			{
+				this.page = page;
 				this.url = url;
+			}
+
+			public override string GetFilePath()
+			{
+				return "/" + page;
+			}
+
+			public override string GetPathInfo()
+			{
+				return "";
 			}
 
 			public override string GetKnownRequestHeader(int index)
@@ -73,7 +86,19 @@ namespace BrariTro.Example
 				{
 					context.Response.ContentType = "text/html; charset=utf-8";
 					string query = context.Request.Url.Query.TrimStart('?');
-					body = Encoding.UTF8.GetBytes(host.Process(page == "" ? "default.aspx" : page, query, context.Request.Url));
+					page = page == "" ? "default.aspx" : page;
+					string html;
+					try
+					{
+						html = host.Process(page, query, context.Request.Url);
+					}
+					catch (AppDomainUnloadedException)
+					{
+						// ASP.NET ends the site's domain when its bin or web.config changes: start it anew.
+						host = Create(siteDir);
+						html = host.Process(page, query, context.Request.Url);
+					}
+					body = Encoding.UTF8.GetBytes(html);
 				}
 				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
