@@ -76,10 +76,11 @@ namespace BrariTro.Example
 				HttpListenerContext context = listener.GetContext();
 				string page = context.Request.Url.AbsolutePath.TrimStart('/');
 				string file = Path.Combine(siteDir, page);
+				string type = MimeMapping.GetMimeMapping(file);
 				byte[] body;
-				if (MimeMapping.GetMimeMapping(file).StartsWith("image/") && File.Exists(file))
+				if (type.StartsWith("image/") && File.Exists(file))
 				{
-					context.Response.ContentType = MimeMapping.GetMimeMapping(file);
+					context.Response.ContentType = type;
 					body = File.ReadAllBytes(file);
 				}
 				else
