@@ -52,12 +52,14 @@ namespace BrariTro.WeatherWebpart
                     // an empty string from a failed fetch is kept as is.
                     if (_xslt == null)
                     {
-                        System.Net.WebClient client = new System.Net.WebClient();
-                        client.UseDefaultCredentials = true;
-                        // Downloaded at most once per instance and cached in _xslt; a download
-                        // failure stores an empty string, so later reads return it without
-                        // retrying.
-                        _xslt = client.DownloadString("http://intranet.example/_layouts/weather.xslt");
+                        using (System.Net.WebClient client = new System.Net.WebClient())
+                        {
+                            client.UseDefaultCredentials = true;
+                            // Downloaded at most once per instance and cached in _xslt; a download
+                            // failure stores an empty string, so later reads return it without
+                            // retrying.
+                            _xslt = client.DownloadString("http://intranet.example/_layouts/weather.xslt");
+                        }
                     }
                 }
                 catch (Exception)

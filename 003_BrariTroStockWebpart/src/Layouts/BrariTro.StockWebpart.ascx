@@ -11,7 +11,8 @@
 	{
 		part = (StockWebpart)Parent;
 		string url = ConfigurationManager.AppSettings["QuoteService"] + "?s=" + Uri.EscapeDataString(part.MyProperty);
-		quotes = new WebClient().DownloadString(url).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		using (WebClient client = new WebClient())
+			quotes = client.DownloadString(url).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 	}
 </script>
 <table cellpadding="3" cellspacing="0">

@@ -12,7 +12,9 @@
 	void Page_Init()
 	{
 		WeatherWebpart part = (WeatherWebpart)Parent;
-		string xml = new WebClient().DownloadString(ConfigurationManager.AppSettings["WeatherService"] + "?zip=" + Uri.EscapeDataString(part.MyProperty));
+		string xml;
+		using (WebClient client = new WebClient())
+			xml = client.DownloadString(ConfigurationManager.AppSettings["WeatherService"] + "?zip=" + Uri.EscapeDataString(part.MyProperty));
 		XslCompiledTransform transform = new XslCompiledTransform();
 		transform.Load(XmlReader.Create(new StringReader(part.XSLT)));
 		StringWriter output = new StringWriter();
