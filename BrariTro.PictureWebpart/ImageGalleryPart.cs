@@ -11,7 +11,7 @@ namespace BrariTro.PictureWebpart
     /// Hosts a user control for a picture gallery; the public properties below are personalizable
     /// and editable in the web part tool pane.
     /// </summary>
-    [System.Runtime.InteropServices.GuidAttribute("2b952d27-f520-4e07-9013-5ce942f37b07")]
+    [Guid("2b952d27-f520-4e07-9013-5ce942f37b07")]
     public class ImageGalleryPart : WebPart
     {
 
